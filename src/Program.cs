@@ -26,15 +26,15 @@ namespace Telbeno.Lmo.OfficeUserStorageServiceHost
                 Process[] procs = Helpers.GetProcessesByName("Telbeno.Lmo.UsaServiceConsoleHost");
                 if (procs.Length == 0)
                 {
-                    StringBuilder temp = new StringBuilder();
+                    StringBuilder baseAddressBuilder = new StringBuilder();
                     Uri[] baseAddresses = new Uri[1];
                     if (!string.IsNullOrEmpty(ConfigurationManager.AppSettings["UsaBusinessServiceBaseAddress"].ToString()))
                     {
-                        temp.Append(ConfigurationManager.AppSettings["UsaBusinessServiceBaseAddress"].ToString());
+                        baseAddressBuilder.Append(ConfigurationManager.AppSettings["UsaBusinessServiceBaseAddress"].ToString());
                         // The base address gets the user's domain and name appended, for example
                         // "{base}.CORP.jsmith", so each user's service has its own address.
-                        temp.Append("." + Environment.UserDomainName + "." + Environment.UserName);
-                        baseAddresses[0] = new Uri(temp.ToString());
+                        baseAddressBuilder.Append("." + Environment.UserDomainName + "." + Environment.UserName);
+                        baseAddresses[0] = new Uri(baseAddressBuilder.ToString());
                     }
                     serviceHost = new ServiceHost(typeof(UsaBusinessService), baseAddresses);
                     // TimeSpan.MaxValue lets Open wait with no time limit, so a slow start blocks
